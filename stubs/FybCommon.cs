@@ -35,7 +35,7 @@ public static class FortifyApi
 
     public static Material Mat(string name, Color c, float metallic, float smoothness)
     {
-        if (!Mats.TryGetValue(name, out var m) || m == null)
+        if (!Mats.TryGetValue(name, out var m))
             Mats[name] = m = new Material { name = name, color = c, metallic = metallic, smoothness = smoothness };
         return m;
     }

@@ -12,10 +12,10 @@ namespace UnityEngine;
 
 public enum PrimitiveType { Sphere, Cylinder, Cube }
 public enum Space { World, Self }
-public enum HideFlags { None, DontUnloadUnusedAsset = 32 }
+public enum HideFlags { DontUnloadUnusedAsset = 32 }
 public enum TextAnchor { MiddleLeft = 3 }
-public enum QueryTriggerInteraction { UseGlobal, Ignore }
-public enum KeyCode { None, Alpha8 = 56, RightControl = 305, LeftControl = 306, Mouse0 = 323 }
+public enum QueryTriggerInteraction { Ignore = 1 }
+public enum KeyCode { Alpha8 = 56, RightControl = 305, LeftControl = 306, Mouse0 = 323 }
 
 public class Object : Il2CppObjectBase
 {

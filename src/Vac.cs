@@ -161,7 +161,7 @@ internal static class Vac
         float range = VacuumCore.Range;
         float cosHalf = Mathf.Cos(40f * Mathf.Deg2Rad);
         // Trash that reaches the nozzle is collected here and removed after the loop, so the list isn't changed while it is walked.
-        List<TrashItem> farSoak = null;
+        List<TrashItem> reached = null;
         int inRange = 0;
         for (int i = 0; i < list.Count; i++)
         {
@@ -185,7 +185,7 @@ internal static class Vac
             float nd = Vector3.Distance(tp, nozzle);
             if (nd < 0.45f) // any closer and it has gone into the tank
             {
-                (farSoak ??= new List<TrashItem>()).Add(t);
+                (reached ??= new List<TrashItem>()).Add(t);
                 continue;
             }
             // The ray runs from the nozzle to the item, so anything solid between them stops the
@@ -211,8 +211,8 @@ internal static class Vac
                 t.transform.position = Vector3.MoveTowards(tp, nozzle, spd * Time.deltaTime);
         }
         _pulling = inRange;
-        if (farSoak == null) return;
-        foreach (var t in farSoak)
+        if (reached == null) return;
+        foreach (var t in reached)
         {
             // The ID is recorded before DestroyTrash, so an item whose removal throws is also
             // skipped until the periodic clear.

@@ -277,12 +277,12 @@ internal static class Vac
         if (!Active) return;
         // A small on-screen hint with the control and what the vac is doing.
         float s = Mathf.Clamp((float)Screen.height / 1080f, 0.9f, 2f);
-        float wExpected = 340f * s, h = 44f * s;
-        var box = new Rect(Screen.width - wExpected - 24f * s, Screen.height - h - 120f * s, wExpected, h);
+        float w = 340f * s, h = 44f * s;
+        var box = new Rect(Screen.width - w - 24f * s, Screen.height - h - 120f * s, w, h);
         FortifyApi.UiFill(box, new Color(0f, 0f, 0f, 0.7f));
         FortifyApi.UiFill(new Rect(box.x, box.y, 6f * s, h), new Color(0.78f, 0.12f, 0.1f));
         FortifyApi.UiText(new Rect(box.x + 18f * s, box.y, 130f * s, h), "[Left Click]", Mathf.RoundToInt(18f * s), new Color(1f, 0.85f, 0.45f), TextAnchor.MiddleLeft, true);
         string mode = _power > 0.3f ? (_pulling > 0 ? "Sucking up trash" : "Vacuuming") : "Vacuum";
-        FortifyApi.UiText(new Rect(box.x + 150f * s, box.y, wExpected - 160f * s, h), mode, Mathf.RoundToInt(18f * s), _power > 0.3f ? new Color(0.55f, 0.9f, 0.6f) : Color.white, TextAnchor.MiddleLeft, true);
+        FortifyApi.UiText(new Rect(box.x + 150f * s, box.y, w - 160f * s, h), mode, Mathf.RoundToInt(18f * s), _power > 0.3f ? new Color(0.55f, 0.9f, 0.6f) : Color.white, TextAnchor.MiddleLeft, true);
     }
 }

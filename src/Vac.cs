@@ -138,8 +138,8 @@ internal static class Vac
                 if (_held != null && ht.IsChildOf(_held.transform)) continue;
                 // Loose non-kinematic bodies get pushed aside by the pull, so they do not count as
                 // walls.
-                if ((h.collider.attachedRigidbody != null && !h.collider.attachedRigidbody.isKinematic)) continue;
-                if ((ht.GetComponentInParent<TrashItem>() != null) || ht.GetComponentInParent<Player>() != null) continue;
+                if (h.collider.attachedRigidbody != null && !h.collider.attachedRigidbody.isKinematic) continue;
+                if (ht.GetComponentInParent<TrashItem>() != null || ht.GetComponentInParent<Player>() != null) continue;
                 _blockedUntil[id] = Time.time + 0.4f; // remember the blocked items, so we don't raycast everything every frame
                 return true;
             }
@@ -276,7 +276,7 @@ internal static class Vac
     {
         if (!Active) return;
         // A small on-screen hint with the control and what the vac is doing.
-        float s = Mathf.Clamp((float)Screen.height / 1080f, 0.9f, 2f);
+        float s = Mathf.Clamp(Screen.height / 1080f, 0.9f, 2f);
         float w = 340f * s, h = 44f * s;
         var box = new Rect(Screen.width - w - 24f * s, Screen.height - h - 120f * s, w, h);
         FortifyApi.UiFill(box, new Color(0f, 0f, 0f, 0.7f));

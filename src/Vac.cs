@@ -195,7 +195,7 @@ internal static class Vac
             var rb = t._rigidbody;
             if (rb == null) rb = t.GetComponent<Rigidbody>();
             // This is the unit direction toward the nozzle. nd is at least 0.45 here, never zero.
-            var pos = (nozzle - tp) / nd;
+            var dir = (nozzle - tp) / nd;
             // Speed runs from 9 at the nozzle down to 2.5 at full range, scaled by power. At half
             // range and full power it is 5.75.
             float spd = Mathf.Lerp(9f, 2.5f, Mathf.Clamp01(nd / range)) * _power;
@@ -204,7 +204,7 @@ internal static class Vac
                 rb.WakeUp();
                 // Velocity is blended rather than set, so items curve in. The random spin makes
                 // them tumble on the way.
-                rb.velocity = Vector3.Lerp(rb.velocity, pos * spd, Time.deltaTime * 8f);
+                rb.velocity = Vector3.Lerp(rb.velocity, dir * spd, Time.deltaTime * 8f);
                 rb.angularVelocity += UnityEngine.Random.insideUnitSphere * 4f * Time.deltaTime;
             }
             else

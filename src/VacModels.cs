@@ -73,7 +73,7 @@ internal static class VacModels
         var r = root.transform;
         var body = new GameObject("Motor").transform; body.SetParent(r, false);
         // the whole unit lies along itself (a handheld, not an upright canister): motor housing, tank and grip all flat
-        P(body, PrimitiveType.Cylinder, new Vector3(0f, 0f, 0f), new Vector3(0.11f, 0.09f, 0.11f), Red, new Vector3(90f, 0f, 0f), "Body"); // motor housing + tank
+        P(body, PrimitiveType.Cylinder, Vector3.zero, new Vector3(0.11f, 0.09f, 0.11f), Red, new Vector3(90f, 0f, 0f), "Body"); // motor housing + tank
         P(body, PrimitiveType.Cylinder, new Vector3(0f, 0f, -0.095f), new Vector3(0.114f, 0.010f, 0.114f), Black, new Vector3(90f, 0f, 0f)); // rear cap
         P(body, PrimitiveType.Cube, new Vector3(0f, 0.075f, -0.010f), new Vector3(0.025f, 0.03f, 0.13f), Black, name: "Grip");
         P(body, PrimitiveType.Cube, new Vector3(0f, 0f, 0.056f), new Vector3(0.06f, 0.035f, 0.004f), Label);

@@ -9,7 +9,7 @@ internal static class VacSfx
 {
     const int Rate = 22050;
     static AudioClip _hum, _slurp, _dump;
-    static AudioSource _loop, _2d;
+    static AudioSource _loop, _oneShots;
     static bool _made;
     static float _nextSlurp;
 
@@ -42,9 +42,9 @@ internal static class VacSfx
         _loop.loop = true;
         _loop.playOnAwake = false;
         _loop.volume = 0f;
-        _2d = go.AddComponent<AudioSource>();
-        _2d.spatialBlend = 0f;
-        _2d.playOnAwake = false;
+        _oneShots = go.AddComponent<AudioSource>();
+        _oneShots.spatialBlend = 0f;
+        _oneShots.playOnAwake = false;
 
         // Filter state lives outside the lambdas, so each sample carries on from the last. This
         // gives a one-pole low-pass over white noise.
@@ -109,7 +109,7 @@ internal static class VacSfx
             // once.
             _nextSlurp = Time.unscaledTime + 0.06f;
             Ensure();
-            _2d.PlayOneShot(_slurp, 0.5f);
+            _oneShots.PlayOneShot(_slurp, 0.5f);
         }
         catch { }
     }
@@ -117,7 +117,7 @@ internal static class VacSfx
     /// <summary>Plays the dump sound.</summary>
     public static void Dump()
     {
-        try { Ensure(); _2d.PlayOneShot(_dump, 0.7f); }
+        try { Ensure(); _oneShots.PlayOneShot(_dump, 0.7f); }
         catch { }
     }
 }

@@ -38,7 +38,7 @@ foreach (var line in File.ReadAllLines(args[0]).Select(l => l.Trim()).Where(l =>
         default: throw new FormatException("unknown scene line: " + line);
     }
     var hum = GameObject.Find("VAC_Audio").GetComponent<AudioSource>();
-    var hud = string.Join(" / ", GUI.Drawn.Select(d => d.text).Where(t => t != ""));
+    var hud = string.Join(" / ", GUI.Drawn.Where(t => t != ""));
     var trash = string.Join(" ", Host.Trash._trashItems.Select(t => t.ID + t.transform.position));
     Console.WriteLine($"{line,-12} held={GameObject.Find("VAC_Held") != null} hum={(hum.isPlaying ? "on pitch " + hum.pitch.ToString("F2", CultureInfo.InvariantCulture) : "off")} "
         + $"hud=[{hud}] trash {Host.Trash._trashItems.Count}: {trash}");

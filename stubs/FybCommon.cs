@@ -28,15 +28,15 @@ public static class FortifyApi
     public static void Register(ItemSpec spec) => Items.Add(spec);
     public static bool KeyHeld(KeyCode key) => Input.GetKey(key);
     public static bool KeyDown(KeyCode key) => Input.GetKeyDown(key);
-    public static void UiFill(Rect r, Color c) { GUI.color = c; GUI.Box(r, ""); }
+    // Colour, size, anchor and the flag only style what is drawn, and the engine's stand-in keeps no style.
+    public static void UiFill(Rect r, Color c) => GUI.Box(r, "");
+    public static void UiText(Rect r, string text, int size, Color c, TextAnchor anchor, bool flag) => GUI.Label(r, text);
 
-    // Size, anchor and the flag only style the text, and the engine's stand-in keeps no style.
-    public static void UiText(Rect r, string text, int size, Color c, TextAnchor anchor, bool flag) { GUI.color = c; GUI.Label(r, text); }
-
+    // The engine's stand-in renders nothing, so a material keeps only its name.
     public static Material Mat(string name, Color c, float metallic, float smoothness)
     {
         if (!Mats.TryGetValue(name, out var m))
-            Mats[name] = m = new Material { name = name, color = c, metallic = metallic, smoothness = smoothness };
+            Mats[name] = m = new Material { name = name };
         return m;
     }
 

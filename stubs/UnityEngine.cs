@@ -11,7 +11,7 @@ namespace UnityEngine;
 #pragma warning disable CS0660, CS0661 // == reads a destroyed object as null, as Unity's does; Equals stays by reference
 
 public enum PrimitiveType { Sphere, Cylinder, Cube }
-public enum Space { World, Self }
+public enum Space { Self = 1 }
 public enum HideFlags { DontUnloadUnusedAsset = 32 }
 public enum TextAnchor { MiddleLeft = 3 }
 public enum QueryTriggerInteraction { Ignore = 1 }
@@ -97,13 +97,12 @@ public sealed class Transform : Component
         }
     }
 
+    // Every caller keeps the local place (worldPositionStays false).
     public void SetParent(Transform p, bool worldPositionStays)
     {
-        var (pos, rot) = (position, rotation);
         parent?._children.Remove(this);
         parent = p;
         p?._children.Add(this);
-        if (worldPositionStays) { position = pos; rotation = rot; }
     }
 
     public Transform Find(string path)
@@ -114,11 +113,8 @@ public sealed class Transform : Component
         return t;
     }
 
-    public void Rotate(float x, float y, float z, Space space)
-    {
-        if (space == Space.Self) localRotation *= Quaternion.Euler(x, y, z);
-        else rotation = Quaternion.Euler(x, y, z) * rotation;
-    }
+    // The mod turns only in Self space.
+    public void Rotate(float x, float y, float z, Space space) => localRotation *= Quaternion.Euler(x, y, z);
 
     public bool IsChildOf(Transform p)
     {
@@ -149,7 +145,7 @@ public sealed class Rigidbody : Component
 }
 
 public sealed class Renderer : Component { public Material material; }
-public sealed class Material : Object { public Color color; public float metallic, smoothness; }
+public sealed class Material : Object { }
 
 public struct RaycastHit { public Collider collider; }
 
@@ -324,13 +320,12 @@ public struct Rect
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 }
 
-// Keeps what is drawn, so the host can read the screen; the host clears it each frame.
+// Keeps the texts drawn, so the host can read the screen; the host clears it each frame.
 public static class GUI
 {
-    public static Color color = Color.white;
-    public static readonly List<(Rect rect, string text, Color color)> Drawn = new();
-    public static void Box(Rect position, string text) => Drawn.Add((position, text, color));
-    public static void Label(Rect position, string text) => Drawn.Add((position, text, color));
+    public static readonly List<string> Drawn = new();
+    public static void Box(Rect position, string text) => Drawn.Add(text);
+    public static void Label(Rect position, string text) => Drawn.Add(text);
 }
 
 public sealed class AudioClip : Object

@@ -18,7 +18,7 @@ public sealed class VacTests
     public VacTests() => Host.Start();
 
     static AudioSource Hum => GameObject.Find("VAC_Audio").GetComponent<AudioSource>();
-    static string Hud => string.Join("|", GUI.Drawn.Select(d => d.text).Where(t => t != ""));
+    static string Hud => string.Join("|", GUI.Drawn.Where(t => t != ""));
     static void Press() => Mouse.current.leftButton.isPressed = true;
 
     [Fact]
